@@ -193,8 +193,7 @@ namespace SoundBox
         }
         
         /// <summary>
-        /// Scales from zero to one over 0.35 s. The loop can exit before lerp reaches 1, and
-        /// nothing sets the scale to exactly one afterwards.
+        /// Scales from zero to one over 0.35 s, ending at exactly one.
         /// </summary>
         protected IEnumerator Grow()
         {
@@ -212,6 +211,8 @@ namespace SoundBox
                 elapsed += Time.deltaTime;
                 yield return null;
             }
+            
+            Transform.localScale = target;
         }
         
         protected IEnumerator MoveCloserToCenter()

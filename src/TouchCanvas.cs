@@ -45,9 +45,9 @@ namespace SoundBox {
 				Ball ball = BallPool.Balls[0];
 				BallPool.Balls.Remove(ball);
 				ball.GameObject.SetActive(true);
-				ball.PlayNote(1.0f);
 				ball.Transform.position = position;
 				ball.ConfigureRegularBall(size);
+				ball.PlayNote(1.0f);
 				ball.Transform.parent = Transform;
 				ball.Transform.localScale = Vector3.one * Game.Instance.ScaleMod.Value;
 				Balls.Add(ball);
@@ -220,9 +220,8 @@ namespace SoundBox {
 			float xMin = Camera.transform.position.x - width;
 			float yMax = Camera.transform.position.y + height;
 			float yMin = Camera.transform.position.y - height;
-			// This negative margin moves an edge ball 0.025 past the view edge instead of keeping
-			// it inside.
-			float balls = -0.025f;
+			// Margin that keeps an edge ball 0.025 inside the view edge.
+			float balls = 0.025f;
 
 			if (position.x + radius > xMax) { // Max X
 				float xAdjust = (position.x + radius) - xMax;
