@@ -14,7 +14,7 @@ namespace SoundBox.Example
     /// </summary>
     public class Player
     {
-        [NonSerialized] protected readonly Dictionary<int, Touch> m_Touches = new Dictionary<int, Touch>();
+        protected readonly Dictionary<int, Touch> m_Touches = new Dictionary<int, Touch>();
 
         public Player()
         {
@@ -70,6 +70,7 @@ namespace SoundBox.Example
         {
             Touch touch;
             bool held = m_Touches.TryGetValue(id, out touch);
+            // Only a finger that is up can land, and only one that is down can move or lift.
             if (held == (phase == TouchPhase.Began))
             {
                 throw new KeyNotFoundException();

@@ -75,13 +75,11 @@ namespace UnityEngine
 
     public abstract class Collider2D : Component
     {
-        public bool enabled = true;
-
         internal abstract Bounds WorldBounds { get; }
 
         public bool OverlapPoint(Vector2 point)
         {
-            return enabled && gameObject.activeInHierarchy && WorldBounds.Contains(new Vector3(point.x, point.y, transform.position.z));
+            return gameObject.activeInHierarchy && WorldBounds.Contains(new Vector3(point.x, point.y, transform.position.z));
         }
     }
 
@@ -260,7 +258,7 @@ namespace UnityEngine
         {
             var hit = new RaycastHit2D();
             var direction = end - start;
-            foreach (var collider in Object.FindObjectsOfType<Collider2D>().Where(collider => collider.enabled))
+            foreach (var collider in Object.FindObjectsOfType<Collider2D>())
             {
                 var bounds = collider.WorldBounds;
                 float distance;
