@@ -41,7 +41,7 @@ namespace SagoMesh
 
         public int CurrentIndex { get; protected set; }
 
-        public bool IsPlaying { get; protected set; }
+        protected bool IsPlaying { get; set; }
 
         public void Play()
         {

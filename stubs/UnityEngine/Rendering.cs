@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's rendering (UnityEngine): cameras, meshes, materials, renderers and
-// particle systems. Nothing is drawn; renderers only know where they are and whether a camera sees
-// them. A plain stand-in of what SoundBox calls, not a renderer.
+// Stand-in for the Unity engine's rendering (UnityEngine): orthographic cameras, meshes, materials,
+// renderers and particle systems. Nothing is drawn; renderers only know where they are and whether a
+// camera sees them. A plain stand-in of what SoundBox calls, not a renderer.
 using System;
 using System.Linq;
 
@@ -22,7 +22,6 @@ namespace UnityEngine
 
     public sealed class Camera : Component
     {
-        public bool orthographic;
         public float orthographicSize = 5f;
 
         /// <summary>
