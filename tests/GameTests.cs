@@ -199,6 +199,8 @@ namespace SoundBox.Tests
             ball.Transform.position = new Vector3(10f, -3f, 0f);
             Type("wait 0.05");
             Assert.Equal(8.889f - 0.3f - 0.125f, ball.Transform.position.x, 2);
+            Type("tilt 0 0.9 0", "wait 1");
+            Assert.InRange(ball.Transform.position.x, -8.889f, 8.889f);
         }
 
         [Fact]

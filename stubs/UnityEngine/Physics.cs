@@ -134,24 +134,25 @@ namespace UnityEngine
         internal static void Simulate()
         {
             float step = Time.fixedDeltaTime;
+            var spheres = Object.FindObjectsOfType<SphereCollider>().Where(sphere => sphere.enabled).ToArray();
+            var before = spheres.Select(sphere => sphere.transform.position).ToArray();
             foreach (var body in Object.FindObjectsOfType<Rigidbody>())
             {
                 body.velocity += (gravity + body.m_Force / body.mass) * step;
                 body.m_Force = Vector3.zero;
                 body.transform.position += body.velocity * step;
             }
-            var spheres = Object.FindObjectsOfType<SphereCollider>().Where(sphere => sphere.enabled).ToArray();
             var boxes = Object.FindObjectsOfType<BoxCollider>().Where(box => box.enabled).ToArray();
             var touching = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < spheres.Length; i++)
             {
                 for (int j = i + 1; j < spheres.Length; j++)
                 {
-                    Contact(spheres[i], spheres[j], touching);
+                    Contact(spheres[i], spheres[j], touching, before[i]);
                 }
                 foreach (var box in boxes)
                 {
-                    Contact(spheres[i], box, touching);
+                    Contact(spheres[i], box, touching, before[i]);
                 }
             }
             s_Touching = touching;
@@ -199,7 +200,11 @@ namespace UnityEngine
             return discriminant >= 0f && (c <= 0f || b < 0f);
         }
 
-        private static void Contact(SphereCollider a, Collider b, HashSet<(Collider, Collider)> touching)
+        /// <summary>
+        /// A sphere whose centre crossed a box since before the step is put back out, and bounces,
+        /// on the side where its centre was.
+        /// </summary>
+        private static void Contact(SphereCollider a, Collider b, HashSet<(Collider, Collider)> touching, Vector3 before)
         {
             var box = b as BoxCollider;
             var center = a.transform.position;
@@ -207,6 +212,10 @@ namespace UnityEngine
             float reach = a.WorldRadius + (box != null ? 0f : ((SphereCollider)b).WorldRadius);
             var between = center - other;
             float distance = between.magnitude;
+            if (box != null && Vector3.Dot(between, before - box.WorldBounds.ClosestPoint(before)) < 0f)
+            {
+                distance = -distance;
+            }
             float overlap = reach - distance;
             // A gap this small still counts as touching, so a resting or sliding ball does not
             // start a new contact every step.
@@ -222,7 +231,7 @@ namespace UnityEngine
             float inverseB = bodyB ? 1f / bodyB.mass : 0f;
             if (overlap > 0f && inverseA + inverseB > 0f)
             {
-                var normal = distance > 1e-6f ? between / distance : Vector3.up;
+                var normal = Math.Abs(distance) > 1e-6f ? between / distance : Vector3.up;
                 a.transform.position += normal * (overlap * inverseA / (inverseA + inverseB));
                 b.transform.position -= normal * (overlap * inverseB / (inverseA + inverseB));
                 float approach = Vector3.Dot(relative, normal);
