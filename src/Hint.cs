@@ -110,10 +110,8 @@ namespace SoundBox {
 				float pulseAmount = Mathf.Sin(elapsedTime * pulseSpeed);
 				pulseAmount *= pulseScale;
 				
-				Vector2 currentScale = Transform.localScale;
-				// The pulse is added to the current scale each frame, so it accumulates: the sine
-				// sum keeps the scale within about 0.02 / (5 * deltaTime) of its start rather than
-				// returning exactly.
+				// The pulse swings the grown scale 0.02 either way.
+				Vector2 currentScale = IntialScale;
 				Vector2 newScale = new Vector2(currentScale.x + pulseAmount, currentScale.y + pulseAmount);
 				Transform.localScale = newScale;
 				

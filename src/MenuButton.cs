@@ -64,9 +64,10 @@ namespace SoundBox
         public void StartAnimation()
         {
             // Skips restarting the coroutines if the button is already growing or grown, but still
-            // plays a new sound.
+            // plays a new sound. A shrink still running is ended first.
             if (State != MenuButtonState.Active && State != MenuButtonState.Growing)
             {
+                StopAllCoroutines();
                 StartCoroutine(Waving());
                 StartCoroutine(Grow());
             }

@@ -236,6 +236,8 @@ namespace SoundBox
                 elapsed += Time.deltaTime;
                 yield return null;
             }
+            
+            Transform.position = end;
         }
     }
 }

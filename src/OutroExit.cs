@@ -289,9 +289,9 @@ namespace SoundBox
             Vector3 start = Transform.position;
             Vector3 end = FindRobinsExit();
             float elapsed = 0f;
-            float speed = .075f * SpeedModifier.Value;
-            // Duration grows with distance: 20 units at 0.075 gives 1.5 s. A slow device doubles
-            // that here, unlike the per-frame exits.
+            float speed = .075f / SpeedModifier.Value;
+            // Duration grows with distance: 20 units at 0.075 gives 1.5 s. A slow device halves
+            // that, as the per-frame exits move twice as far each frame.
             float duration = Vector2.Distance(start, end) * speed;
 
             yield return null;

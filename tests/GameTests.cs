@@ -182,6 +182,8 @@ namespace SoundBox.Tests
             Type("wait 0.6");
             Assert.True(hint.localScale.x > 0.9f);
             Assert.NotEqual(0f, hint.rotation.z);
+            Type("wait 0.5");
+            Assert.InRange(hint.localScale.x, 0.97f, 1.03f);
             Type("down 1 " + Pixels(-4f, -3f), "wait 0.5");
             Assert.Equal(0f, hint.localScale.x);
         }
