@@ -48,7 +48,7 @@ namespace SoundBox {
 		protected void Awake () {
 			// The authored scale is kept as the grow target before the hint is hidden at zero
 			// scale.
-			IntialScale = Transform.localScale;
+			InitialScale = Transform.localScale;
 			Transform.localScale = Vector2.zero;
 			DelayedStartRoutine = StartCoroutine(DelayedStart());
 		}
@@ -60,7 +60,7 @@ namespace SoundBox {
 
 		protected HintState State { get; set; }
 
-		protected Vector2 IntialScale { get; set; }
+		protected Vector2 InitialScale { get; set; }
 
 		protected Coroutine DelayedStartRoutine { get; set; }
 
@@ -76,7 +76,7 @@ namespace SoundBox {
 		protected IEnumerator Grow () {
 			State = HintState.Growing;
 			
-			Vector2 targetScale = IntialScale;
+			Vector2 targetScale = InitialScale;
 			Vector2 startScale = Transform.localScale;
 
 			float lerpIncrement = 0.05f;
@@ -111,7 +111,7 @@ namespace SoundBox {
 				pulseAmount *= pulseScale;
 				
 				// The pulse swings the grown scale 0.02 either way.
-				Vector2 currentScale = IntialScale;
+				Vector2 currentScale = InitialScale;
 				Vector2 newScale = new Vector2(currentScale.x + pulseAmount, currentScale.y + pulseAmount);
 				Transform.localScale = newScale;
 				

@@ -156,20 +156,17 @@ namespace SoundBox
         /// </summary>
         protected bool IsCloseToEdge(Vector2 position, float radius)
         {
-            // Despite the names, height holds the half width (orthographicSize times aspect) and
-            // width holds orthographicSize, the half height; e.g. size 5 on 1920x1080 gives height
-            // about 8.89 and width 5.
-            float height = Camera.orthographicSize * Screen.width / Screen.height;
-            float width = height * Screen.height / Screen.width;
+            // The half width is orthographicSize times the aspect and the half height reduces to
+            // orthographicSize; e.g. size 5 on 1920x1080 gives about 8.89 and 5.
+            float halfWidth = Camera.orthographicSize * Screen.width / Screen.height;
+            float halfHeight = halfWidth * Screen.height / Screen.width;
             
-            // leftMargin is the right edge and rightMargin the left edge; each check below pairs
-            // with the matching edge, so the result is still correct.
-            float leftMargin = Camera.transform.position.x + height;
-            float rightMargin = Camera.transform.position.x - height;
-            float topMargin = Camera.transform.position.y + width;
-            float buttomMargin = Camera.transform.position.y - width;
+            float rightMargin = Camera.transform.position.x + halfWidth;
+            float leftMargin = Camera.transform.position.x - halfWidth;
+            float topMargin = Camera.transform.position.y + halfHeight;
+            float bottomMargin = Camera.transform.position.y - halfHeight;
             
-            if (position.x + radius > leftMargin)
+            if (position.x + radius > rightMargin)
             {
                 return true;
             }
@@ -179,12 +176,12 @@ namespace SoundBox
                 return true;
             }
             
-            if (position.x - radius < rightMargin)
+            if (position.x - radius < leftMargin)
             {
                 return true;
             }
             
-            if (position.y - radius < buttomMargin)
+            if (position.y - radius < bottomMargin)
             {
                 return true;
             }

@@ -163,13 +163,12 @@ namespace SoundBox
         {
             Vector3 exit = new Vector3();
             bool fromLeft = IsOnLeftScreenHalf();
-            // height is half the view width, as in OutroAppear.IsCloseToEdge.
-            float height = Camera.orthographicSize * Screen.width / Screen.height;
+            float halfWidth = Camera.orthographicSize * Screen.width / Screen.height;
             float width = MeshRenderer.bounds.size.x;
             width *= 1.2f; // Add 20% to make sure he goes completely off camera.
             // A character on the left half leaves to the right, and one on the right half leaves
             // to the left.
-            float x = (fromLeft) ? Camera.transform.position.x + height + width : Camera.transform.position.x - height - width;
+            float x = (fromLeft) ? Camera.transform.position.x + halfWidth + width : Camera.transform.position.x - halfWidth - width;
             float y = Camera.transform.position.y;
             float z = Transform.position.z;
             exit = new Vector3(x, y, z);

@@ -221,23 +221,23 @@ namespace SoundBox {
 			float yMax = Camera.transform.position.y + height;
 			float yMin = Camera.transform.position.y - height;
 			// Margin that keeps an edge ball 0.025 inside the view edge.
-			float balls = 0.025f;
+			float margin = 0.025f;
 
 			if (position.x + radius > xMax) { // Max X
 				float xAdjust = (position.x + radius) - xMax;
-				position = new Vector2(position.x - xAdjust - balls, position.y);
+				position = new Vector2(position.x - xAdjust - margin, position.y);
 			}
 			if (position.y + radius > yMax) { // Max Y
 				float yAdjust = (position.y + radius) - yMax;
-				position = new Vector2(position.x, position.y - yAdjust - balls);
+				position = new Vector2(position.x, position.y - yAdjust - margin);
 			}
 			if (position.x - radius < xMin) { // Min X
 				float xAdjust = xMin - (position.x - radius);
-				position = new Vector2(position.x + xAdjust + balls, position.y);
+				position = new Vector2(position.x + xAdjust + margin, position.y);
 			}
 			if (position.y - radius < yMin) { // Min Y
 				float yAdjust = yMin - (position.y - radius);
-				position = new Vector2(position.x, position.y + yAdjust + balls);
+				position = new Vector2(position.x, position.y + yAdjust + margin);
 			}
 
 			return position;
