@@ -84,7 +84,7 @@ namespace SoundBox {
 			// Steps of 0.05 give about 21 frames; float rounding can leave the last step just
 			// short of 1, so the end scale may sit slightly off the target.
 			while (lerp <= 1.0f) {
-				Vector2 newScale = (Vector2)Sine.EaseInOut((Vector3)startScale, (Vector3)targetScale, lerp);
+				Vector2 newScale = Sine.EaseInOut(startScale, targetScale, lerp);
 				Transform.localScale = newScale;
 				lerp += lerpIncrement;
 				yield return null;
@@ -111,8 +111,7 @@ namespace SoundBox {
 				pulseAmount *= pulseScale;
 				
 				// The pulse swings the grown scale 0.02 either way.
-				Vector2 currentScale = InitialScale;
-				Vector2 newScale = new Vector2(currentScale.x + pulseAmount, currentScale.y + pulseAmount);
+				Vector2 newScale = new Vector2(InitialScale.x + pulseAmount, InitialScale.y + pulseAmount);
 				Transform.localScale = newScale;
 				
 				elapsedTime += Time.deltaTime;
@@ -129,7 +128,7 @@ namespace SoundBox {
 			float lerpIncrement = 0.05f;
 			float lerp = 0.0f;
 			while (lerp <= 1.0f) {
-				Vector2 newScale = (Vector2)Sine.EaseInOut((Vector3)startScale, (Vector3)targetScale, lerp);
+				Vector2 newScale = Sine.EaseInOut(startScale, targetScale, lerp);
 				Transform.localScale = newScale;
 				lerp += lerpIncrement;
 				yield return null;

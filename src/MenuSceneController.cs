@@ -40,7 +40,7 @@ namespace SoundBox
                 if (!SceneNavigator.Instance.IsReady)
                 {
 		            // Checks every 0.1 s until the navigator can accept a navigation.
-		            yield return new WaitForSeconds(1f * .1f);
+		            yield return new WaitForSeconds(.1f);
                 }
                 else
                 {

@@ -135,7 +135,7 @@ namespace SoundBox {
 		protected void SetOrientation (OutroCharacter outroCharacter) {
 			// A character listed below faces the other way by a 180-degree turn about y when the
 			// outro starts left of the camera center.
-			bool startOnLeftSide = Transform.position.x < Camera.transform.position.x ? true : false;
+			bool startOnLeftSide = Transform.position.x < Camera.transform.position.x;
 
 			// Left/Right descriptions so we dont get confused
 			bool flipOnRightSide = 

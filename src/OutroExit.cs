@@ -161,7 +161,6 @@ namespace SoundBox
         /// </summary>
         protected Vector3 FindRobinsExit()
         {
-            Vector3 exit = new Vector3();
             bool fromLeft = IsOnLeftScreenHalf();
             float halfWidth = Camera.orthographicSize * Screen.width / Screen.height;
             float width = MeshRenderer.bounds.size.x;
@@ -171,8 +170,7 @@ namespace SoundBox
             float x = (fromLeft) ? Camera.transform.position.x + halfWidth + width : Camera.transform.position.x - halfWidth - width;
             float y = Camera.transform.position.y;
             float z = Transform.position.z;
-            exit = new Vector3(x, y, z);
-            return exit;
+            return new Vector3(x, y, z);
         }
         
         /// <summary>
@@ -192,7 +190,7 @@ namespace SoundBox
         
         protected bool IsOnLeftScreenHalf()
         {
-            return (Transform.position.x < Camera.transform.position.x) ? true : false;
+            return Transform.position.x < Camera.transform.position.x;
         }
         
         protected IEnumerator FinsExit1()
